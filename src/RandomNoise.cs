@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Blends up to four textures, with their normal and occlusion maps, using a noise texture as the

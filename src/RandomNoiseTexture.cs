@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Fills the material's main texture with greyscale Perlin noise, stored in all four channels.
