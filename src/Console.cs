@@ -14,7 +14,6 @@ public class Console : ModTool.Interface.ModBehaviour {
     string currentText = "";
 
     private void OnEnable() {
-        // The threaded log event can fire off the main thread while Update reads the queue.
         Application.logMessageReceivedThreaded += HandleLog;
         text = GetComponent<Text>();
     }
@@ -40,9 +39,6 @@ public class Console : ModTool.Interface.ModBehaviour {
     }
 
     void Update() {
-        // This local hides the field, so the text built in HandleLog is never displayed; the lines
-        // are re-joined here each frame.
-        string currentText = string.Join("\n", queue.ToArray());
         text.text = currentText;
 
         if (Input.GetKeyDown(KeyCode.CapsLock)) {
