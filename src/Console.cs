@@ -23,19 +23,21 @@ public class Console : ModTool.Interface.ModBehaviour {
     }
 
     void HandleLog(string logString, string stackTrace, LogType type) {
-        // Drops the oldest line once full, so the queue never holds more than maxLines entries.
-        if (queue.Count >= maxLines)
-            queue.Dequeue();
+        // Logs can come from several threads at once, so one call at a time changes the queue.
+        lock (queue) {
+            // Drops the oldest line once full, so the queue never holds more than maxLines entries.
+            if (queue.Count >= maxLines)
+                queue.Dequeue();
 
-        queue.Enqueue(logString);
-        var builder = new StringBuilder();
-        foreach (string st in queue) {
-            builder
-            .Append(st)
-            .Append("\n");
+            queue.Enqueue(logString);
+            var builder = new StringBuilder();
+            foreach (string st in queue) {
+                builder
+                .Append(st)
+                .Append("\n");
+            }
+            currentText = builder.ToString();
         }
-        currentText = builder.ToString();
-       
     }
 
     void Update() {

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -48,6 +49,20 @@ public class ModTests {
         Engine.Frame(true);
 
         Assert.Equal("two\nthree\n", text.text);
+    }
+
+    [Fact]
+    public void ConsoleTakesLogsFromSeveralThreadsAtOnce() {
+        Engine.Clear();
+        var console = new GameObject("Console");
+        Text text = console.AddComponent<Text>();
+        console.AddComponent<Console>().maxLines = 50;
+
+        // Enough calls at once that, without a lock, two of them overlap on the queue.
+        Parallel.For(0, 2000000, i => Application.logMessageReceivedThreaded("line", "", LogType.Log));
+        Engine.Frame(true);
+
+        Assert.Equal(string.Concat(Enumerable.Repeat("line\n", 50)), text.text);
     }
 
     [Fact]
