@@ -116,11 +116,13 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
 
         if (aNormal != null && bNormal != null) {
             // Normal and occlusion maps are only mixed when both a and b versions exist.
-            mat.SetTexture("Normal Map", Mix4(aNormal, bNormal, cNormal, dNormal, noise));
+            mat.SetTexture("_BumpMap", Mix4(aNormal, bNormal, cNormal, dNormal, noise));
+            // The shader samples its normal map only with this keyword on.
+            mat.EnableKeyword("_NORMALMAP");
         }
 
         if (aOcclusion != null && bOcclusion != null) {
-            mat.SetTexture("Occlusion Map", Mix4(aOcclusion, bOcclusion, cOcclusion, dOcclusion, noise));
+            mat.SetTexture("_OcclusionMap", Mix4(aOcclusion, bOcclusion, cOcclusion, dOcclusion, noise));
         }
     }
     /// <summary>

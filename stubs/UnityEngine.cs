@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine, a whole host program that no registry serves: only the members the
 // mod calls, plus what a host needs to drive it (Engine, new GameObject, SetParent, SendMessage,
-// GetTexture, GetPosition). It keeps the object tree, runs the frame loop and does the real pixel,
-// colour and noise work; it renders nothing.
+// GetTexture, IsKeywordEnabled, GetPosition). It keeps the object tree, runs the frame loop and does
+// the real pixel, colour and noise work; it renders nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -190,6 +190,7 @@ namespace UnityEngine {
     public class Material {
         public Texture2D mainTexture;
         readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
+        readonly HashSet<string> keywords = new HashSet<string>();
 
         public void SetTexture(string name, Texture2D texture) {
             textures[name] = texture;
@@ -197,6 +198,14 @@ namespace UnityEngine {
 
         public Texture2D GetTexture(string name) {
             return textures.TryGetValue(name, out Texture2D texture) ? texture : null;
+        }
+
+        public void EnableKeyword(string keyword) {
+            keywords.Add(keyword);
+        }
+
+        public bool IsKeywordEnabled(string keyword) {
+            return keywords.Contains(keyword);
         }
     }
 

@@ -163,8 +163,9 @@ public class ModTests {
         Texture2D texture = mat.mainTexture;
         Assert.Equal((16, 8), (texture.width, texture.height));
         Assert.Equal(new[] { Red, Blue }, Pixels(texture).Distinct().OrderBy(c => c.b));
-        Assert.Equal(Pixels(texture), Pixels(mat.GetTexture("Normal Map")));
-        Assert.Null(mat.GetTexture("Occlusion Map"));
+        Assert.Equal(Pixels(texture), Pixels(mat.GetTexture("_BumpMap")));
+        Assert.True(mat.IsKeywordEnabled("_NORMALMAP"));
+        Assert.Null(mat.GetTexture("_OcclusionMap"));
     }
 
     [Fact]
@@ -191,11 +192,14 @@ public class ModTests {
         Set(noise, "noise", Solid(new Color(0, 0, 0, 1)));
         Set(noise, "useCustomMaterial", true);
         Set(noise, "mat", custom);
+        Set(noise, "aOcclusion", Solid(Red));
+        Set(noise, "bOcclusion", Solid(Blue));
 
         noise.Run();
 
         Assert.Null(rendererMat.mainTexture);
         Assert.All(Pixels(custom.mainTexture), c => Assert.Equal(Red * contrast, c));
+        Assert.Equal(Pixels(custom.mainTexture), Pixels(custom.GetTexture("_OcclusionMap")));
     }
 
     [Fact]
