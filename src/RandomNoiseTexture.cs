@@ -19,6 +19,8 @@ public class RandomNoiseTexture : ModTool.Interface.ModBehaviour {
     [SerializeField]
     float strength;
 
+    Texture2D texture;
+
     Texture2D Noise(Vector2 texSize, Vector2 sizeFactor, float strength, Vector2 offset) {
         Texture2D tex = new Texture2D((int)texSize.x, (int)texSize.y);
         Color[] cols = new Color[(int)texSize.x * (int)texSize.y];
@@ -46,8 +48,13 @@ public class RandomNoiseTexture : ModTool.Interface.ModBehaviour {
 
     void Update() {
         if (generate) {
-            // No reset of generate, so a new texture is made on every frame while it stays on.
-            mat.mainTexture = Noise(texSize, sizeFactor, strength, offset);
+            // No reset of generate, so a new texture is made on every frame while it stays on; the
+            // one made the frame before is destroyed.
+            if (texture != null) {
+                Destroy(texture);
+            }
+            texture = Noise(texSize, sizeFactor, strength, offset);
+            mat.mainTexture = texture;
         }
     }
 }

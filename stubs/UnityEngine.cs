@@ -100,7 +100,34 @@ namespace UnityEngine {
         }
     }
 
-    public class Component {
+    /// <summary>
+    /// A destroyed object compares equal to null, as in the engine.
+    /// </summary>
+    public class Object {
+        bool destroyed;
+
+        public static void Destroy(Object obj) {
+            obj.destroyed = true;
+        }
+
+        public static bool operator ==(Object x, Object y) {
+            return ReferenceEquals(x?.destroyed == true ? null : x, y?.destroyed == true ? null : y);
+        }
+
+        public static bool operator !=(Object x, Object y) {
+            return !(x == y);
+        }
+
+        public override bool Equals(object other) {
+            return base.Equals(other);
+        }
+
+        public override int GetHashCode() {
+            return base.GetHashCode();
+        }
+    }
+
+    public class Component : Object {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
 
@@ -209,7 +236,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Texture2D {
+    public class Texture2D : Object {
         public readonly int width;
         public readonly int height;
         readonly Color[] pixels;

@@ -237,5 +237,9 @@ public class ModTests {
         Color[] pixels = Pixels(texture);
         Assert.All(pixels, c => Assert.True(c.r == c.g && c.g == c.b && c.b == c.a && c.a >= 0 && c.a <= 1));
         Assert.True(pixels.Distinct().Count() > 1);
+
+        Engine.Frame(true);
+        Assert.True(texture == null);
+        Assert.NotSame(texture, mat.mainTexture);
     }
 }
