@@ -6,17 +6,17 @@ using UnityEngine;
 /// </summary>
 public class LightController : ModTool.Interface.ModBehaviour {
 
-    bool yes = false;
+    bool isLightSetUp = false;
 
     [SerializeField]
     private float intensity = 0.5f;
 
     // Update is called once per frame
     void Update() {
-        if (!yes) {
+        if (!isLightSetUp) {
             GameObject.Find("Player_Human").GetComponentInChildren<Light>().enabled = true;
             GameObject.Find("Player_Human").GetComponentInChildren<Light>().intensity = intensity;
-            yes = true;
+            isLightSetUp = true;
         }
 
         if (Input.GetKeyDown(KeyCode.O)) {
