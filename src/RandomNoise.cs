@@ -152,9 +152,9 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
                     }
                 }
 
-                float c1 = (offset.x * 25.0f) + x / tex.width * sizeMultiplier * .5f;
-                float c2 = (offset.y * 25.0f) + y / tex.height * sizeMultiplier * .5f;
-                float sample2 = Mathf.PerlinNoise(c1, c2);
+                float xCoord2 = (offset.x * 25.0f) + x / tex.width * sizeMultiplier * .5f;
+                float yCoord2 = (offset.y * 25.0f) + y / tex.height * sizeMultiplier * .5f;
+                float sample2 = Mathf.PerlinNoise(xCoord2, yCoord2);
                 sample2 = Mathf.Clamp(sample2, 0, 1);
 
                 if (doThreshold) {
@@ -189,10 +189,10 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
 
         // Integer ratio of factor width to a width; a factor smaller than a gives 0 and samples
         // only pixel (0,0).
-        int factorTextureIndex = factor.width / a.width;
+        int factorScale = factor.width / a.width;
         for (int x = 0; x < a.width; x++) {
             for (int y = 0; y < a.height; y++) {
-                float value = factor.GetPixel(x * factorTextureIndex, y * factorTextureIndex).a;
+                float value = factor.GetPixel(x * factorScale, y * factorScale).a;
 
                 // b is tinted by contrast before blending, while a is left as is.
                 tex.SetPixel(x, y, Color.Lerp(a.GetPixel(x, y), b.GetPixel(x, y) * contrast, value));
@@ -207,11 +207,11 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
         Color[] pix = new Color[a.width * a.height];
         Texture2D tex = new Texture2D(a.width, a.height);
 
-        int factorTextureIndex = factor.width / a.width;
+        int factorScale = factor.width / a.width;
         for (int x = 0; x < a.width; x++) {
             for (int y = 0; y < a.height; y++) {
                 // Same as Mix but weighted by the red channel, the second noise layer.
-                float value = factor.GetPixel(x * factorTextureIndex, y * factorTextureIndex).r;
+                float value = factor.GetPixel(x * factorScale, y * factorScale).r;
 
                 tex.SetPixel(x, y, Color.Lerp(a.GetPixel(x, y), b.GetPixel(x, y) * contrast, value));
             }
