@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class RandomNoise : ModTool.Interface.ModBehaviour {
 
-    private int textureSize;
-
     [Header("Material")]
     [SerializeField]
     bool useCustomMaterial;
@@ -183,8 +181,6 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
 
     Texture2D Mix(Texture2D a, Texture2D b, Texture2D factor) {
         // Every pixel is read and written one at a time, so cost grows with the texture area.
-        textureSize = a.width;
-        Color[] pix = new Color[a.width * a.height];
         Texture2D tex = new Texture2D(a.width, a.height);
 
         // Integer ratio of factor width to a width; a factor smaller than a gives 0 and samples
@@ -203,8 +199,6 @@ public class RandomNoise : ModTool.Interface.ModBehaviour {
     }
 
     Texture2D MixAlt(Texture2D a, Texture2D b, Texture2D factor) {
-        textureSize = a.width;
-        Color[] pix = new Color[a.width * a.height];
         Texture2D tex = new Texture2D(a.width, a.height);
 
         int factorScale = factor.width / a.width;
